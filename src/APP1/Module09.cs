@@ -198,7 +198,7 @@ namespace APP1
 
 		
 		/// <summary>
-		/// Sends one command for each button. Only setName checks its input before sending.
+		/// Sends one command for each button. Only setName and setPassword check their input before sending.
 		/// </summary>
 		private void onClickViewListener(object sender, EventArgs e)
 		{
@@ -237,8 +237,10 @@ namespace APP1
 				this.seekModuleBuadRate(500, this.baudRateArray, "AT");
 				return;
 			case "setPassword":
-				// The PIN is sent as typed. testPin is not called on this path.
-				this.setSend("AT+PIN=" + this.inputPassword.Text, false);
+				if (this.testPin(this.inputPassword.Text))
+				{
+					this.setSend("AT+PIN=" + this.inputPassword.Text, false);
+				}
 				return;
 			case "setName":
 				this.setAtInquire();

@@ -329,8 +329,8 @@ namespace APP1
 
         private bool testLength(string data)
         {
-            // Accepts at most 15 characters, e.g. a 16-character name is refused.
-            if (data.Length < 0x10)
+            // Accepts at most 16 characters, e.g. a 17-character name is refused.
+            if (data.Length <= 0x10)
             {
                 return true;
             }
