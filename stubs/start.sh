@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Start script (stand-in for double-clicking APP1.exe on Windows): builds what is missing, starts
 # the module stand-in on /dev/ttyACM0, makes the drivers folder stand-in and runs the program
-# through the launcher with the modem-lines library and the font aliases.
+# through the launcher with the modem-lines library and the font aliases. A command given as
+# arguments (the tests' runner) is run in the program's place, among the same stand-ins.
 set -e
 stubs=$(cd "$(dirname "$0")" && pwd)
 out=$stubs/../src/bin/Debug
@@ -12,7 +13,8 @@ python3 "$stubs/module.py" /dev/ttyACM0 &
 module=$!
 trap 'kill $module' EXIT
 for i in $(seq 50); do [ -e /dev/ttyACM0 ] && break; sleep 0.1; done
+[ $# -gt 0 ] || set -- mono Launcher.exe APP1.exe
 cd "$out"
 mkdir -p C:/Windows/SysNative/drivers
 touch C:/Windows/SysNative/drivers/CH341SER.SYS
-LD_PRELOAD="$out/modemlines.so" MONO_IOMAP=all FONTCONFIG_FILE="$stubs/fonts.conf" mono Launcher.exe APP1.exe
+LD_PRELOAD="$out/modemlines.so" MONO_IOMAP=all FONTCONFIG_FILE="$stubs/fonts.conf" "$@"
