@@ -1,14 +1,17 @@
 /*
- * Stand-in for the modem lines (RTS, DTR, ...) that a Linux pseudo-terminal does not have.
- * Loaded with LD_PRELOAD. It wraps ioctl: only when the real TIOCMGET or TIOCMSET fails with
- * ENOTTY does it answer from a value remembered per file descriptor, so SerialPort.Open and
- * RtsEnable work on a virtual port. Real serial ports are untouched.
+ * Stand-in for the modem lines (RTS, DTR, ...), the parity and the 5, 6 and 7 bit character
+ * sizes that a Linux pseudo-terminal does not have. Loaded with LD_PRELOAD. It wraps ioctl: only when the real
+ * TIOCMGET or TIOCMSET fails with ENOTTY does it answer from a value remembered per file
+ * descriptor, so SerialPort.Open and RtsEnable work on a virtual port. It wraps tcsetattr: only
+ * when the real call refuses a character size or parity with EINVAL does it set the line to 8 bits
+ * and no parity, so choosing data bits and parity works there too. Real serial ports are untouched.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdarg.h>
 #include <sys/ioctl.h>
+#include <termios.h>
 
 static int lines[1024];
 
@@ -32,6 +35,23 @@ int ioctl(int fd, unsigned long request, ...)
         else
             lines[fd] = *(int *)arg;
         return 0;
+    }
+    return result;
+}
+
+int tcsetattr(int fd, int action, const struct termios *attributes)
+{
+    static int (*real_tcsetattr)(int, int, const struct termios *);
+    struct termios plain;
+    int result;
+
+    if (!real_tcsetattr)
+        real_tcsetattr = (int (*)(int, int, const struct termios *))dlsym(RTLD_NEXT, "tcsetattr");
+    result = real_tcsetattr(fd, action, attributes);
+    if (result == -1 && errno == EINVAL) {
+        plain = *attributes;
+        plain.c_cflag = (plain.c_cflag & ~(CSIZE | PARENB | PARODD)) | CS8;
+        result = real_tcsetattr(fd, action, &plain);
     }
     return result;
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -68,20 +70,47 @@ namespace APP1.Tests
         public static string Message(Action action, int milliseconds = 3000)
         {
             invoker.BeginInvoke(action);
+            Form box = OpenedForm("msgbox_text", milliseconds);
+            string text = box == null ? null : (string)Field(box, "msgbox_text");
+            if (box != null)
+            {
+                box.Invoke(new Action(box.Close));
+                Assert.IsTrue(WaitFor(() => !Application.OpenForms.Cast<Form>().Contains(box)), "the message box closes");
+            }
+            Do(() => { });
+            return text;
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread without waiting and answers the file dialog it opens
+        /// with the path, as a user typing the name and pressing Open.
+        /// </summary>
+        public static void ChooseFile(Action action, string path)
+        {
+            invoker.BeginInvoke(action);
+            Form form = OpenedForm("owner", 5000);
+            FileDialog dialog = (FileDialog)Field(form, "owner");
+            form.Invoke(new Action(() =>
+            {
+                ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
+                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Members).Invoke(dialog, new object[] { null, EventArgs.Empty });
+            }));
+            Do(() => { });
+        }
+
+        private static Form OpenedForm(string field, int milliseconds)
+        {
             for (int waited = 0; waited < milliseconds; waited += 50)
             {
                 Thread.Sleep(50);
-                foreach (Form box in Application.OpenForms)
+                foreach (Form form in Call(() => new List<Form>(Application.OpenForms.Cast<Form>())))
                 {
-                    FieldInfo text = box.GetType().GetField("msgbox_text", Members);
-                    if (text != null)
+                    if (form.GetType().GetField(field, Members) != null)
                     {
-                        box.Invoke(new Action(box.Close));
-                        return (string)text.GetValue(box);
+                        return form;
                     }
                 }
             }
-            Do(() => { });
             return null;
         }
 
@@ -103,7 +132,7 @@ namespace APP1.Tests
         /// </summary>
         public static void Raise(Control control, string method, EventArgs args)
         {
-            typeof(Control).GetMethod(method, Members, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
+            control.GetType().GetMethod(method, Members, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
         }
     }
 

@@ -315,11 +315,13 @@ namespace APP1
         {
             // openPort runs on a worker thread, so settings are read from the controls on the UI
             // thread first.
+            bool isPortFound = true;
             mContext.Send(new SendOrPostCallback((ss) =>
             {
                 if (portname.Text == null || portname.Text.Equals(""))
                 {
                     MessageBox.Show("没找到串口", "提示");
+                    isPortFound = false;
                     return;
                 }
                 Console.WriteLine("准备打开串口..");
@@ -339,6 +341,7 @@ namespace APP1
                 Console.WriteLine("打开串口...");
                 serialPort.RtsEnable = isCheckRts.Checked;
             }), null);
+            if (!isPortFound) return;
 
             try
             {
