@@ -226,7 +226,7 @@ namespace APP1.Tests
                 {
                     UsePeer(peer);
                     Ui.ChooseFile(() => Get<Button>("openFile").PerformClick(), path);
-                    Assert.AreEqual(path, Text("showFileName"));
+                    Assert.IsTrue(WaitForText("showFileName", path));
                     Click("sendFile");
                     Assert.AreEqual("停止发送", Text("sendFile"));
                     Assert.IsTrue(Ui.WaitFor(() => Get<Button>("sendFile").Text == "发送文件"));

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -273,6 +274,68 @@ namespace APP1.Tests
             Assert.IsTrue(Ui.WaitFor(() => !Port.RtsEnable), "RTS dropped after the command");
             ProbeFinds9600();
             BaudSetMovesThePort("AT+B19200", "OK+B19200");
+        }
+
+        [Test]
+        public void ProbeWithNoReplyStopsTheLoopSendRefusesCommandsAndEndsInFailure()
+        {
+            ShowPanel(3);
+            using (Peer peer = new Peer(command => null))
+            {
+                UsePeer(peer);
+                Check("loopSendDataCheck", true);
+                Click("seekBaudRate");
+                Assert.IsFalse(Ui.Call(() => Get<CheckBox>("loopSendDataCheck").Checked), "the loop send stops");
+                Assert.IsTrue(WaitForText("showOrder", "查询中"));
+                Click("orderTest");
+                StringAssert.StartsWith("查询中", Status, "no command while the probe runs");
+                Assert.IsTrue(WaitForText("showOrder", "查询失败", 5000));
+                Assert.AreEqual(115200, Port.BaudRate, "the last rate tried stays");
+                Sends("orderTest", "AT");
+            }
+        }
+
+        [Test]
+        public void AReplyBeforeTheFirstTickIsHeldBackAndNotTakenAsARate()
+        {
+            ShowPanel(3);
+            using (Peer peer = new Peer(command => null))
+            {
+                UsePeer(peer);
+                Click("seekBaudRate");
+                peer.Send(Encoding.ASCII.GetBytes("OK\r\n"));
+                Assert.IsTrue(WaitForText("showOrder", "查询失败", 5000));
+                Assert.AreEqual("", Text("txGet"));
+            }
+        }
+
+        [Test]
+        public void TheMatchingReplyOfADoubleProbeIsHeldBackAndTheNextShown()
+        {
+            ShowPanel(0);
+            using (Peer peer = new Peer(command => null))
+            {
+                UsePeer(peer);
+                Click("seekBaudRate");
+                Assert.IsTrue(WaitForText("showOrder", "查询中"));
+                peer.Send(Encoding.ASCII.GetBytes("OK"));
+                Assert.IsTrue(WaitForText("showOrder", "波特率是: 1200"));
+                Assert.AreEqual(1200, Port.BaudRate);
+                peer.Send(Encoding.ASCII.GetBytes("NEXT"));
+                Assert.IsTrue(WaitForText("txGet", "NEXT"));
+                Assert.AreEqual("NEXT", Text("txGet"));
+            }
+        }
+
+        [Test]
+        public void CommandsAndProbeAreRefusedWhileThePortIsClosed()
+        {
+            ShowPanel(0);
+            Click("oPen");
+            SetText("showOrder", "");
+            Assert.AreEqual("串口未打开", ClickForMessage("orderTest"));
+            Assert.AreEqual("串口未打开", ClickForMessage("seekBaudRate"));
+            Assert.AreEqual("", Status);
         }
     }
 }

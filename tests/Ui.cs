@@ -95,6 +95,7 @@ namespace APP1.Tests
                 ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
                 typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Members).Invoke(dialog, new object[] { null, EventArgs.Empty });
             }));
+            Assert.IsTrue(WaitFor(() => !form.Visible), "the file dialog closes");
             Do(() => { });
         }
 
@@ -103,7 +104,7 @@ namespace APP1.Tests
             for (int waited = 0; waited < milliseconds; waited += 50)
             {
                 Thread.Sleep(50);
-                foreach (Form form in Call(() => new List<Form>(Application.OpenForms.Cast<Form>())))
+                foreach (Form form in Call(() => Application.OpenForms.Cast<Form>().Where(shown => shown.Visible).ToList()))
                 {
                     if (form.GetType().GetField(field, Members) != null)
                     {
