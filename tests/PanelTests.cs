@@ -125,7 +125,8 @@ namespace APP1.Tests
             ShowPanel(1);
             Sends("setModuleSlave", "AT+ROLE=S", "setModuleMain", "AT+ROLE=M", "AllDataReset", "AT+DEFAULT",
                 "seekLed", "AT+LED", "version", "AT+VERSION", "orderTest", "AT");
-            LengthIsChecked("inputPassword", "setPassword", 6, "AT+PIN=", Ui.Call(() => "密码必须要 0~999999 之间。若设置为 123 等不足 6 位的密码，在手机输入时要输入完整的“000123”才能能通过"));
+            LengthIsChecked("inputPassword", "setPassword", 6, "AT+PIN=", 
+                "密码必须要 0~999999 之间。若设置为 123 等不足 6 位的密码，在手机输入时要输入完整的“000123”才能能通过");
             LengthIsChecked("inputName", "setName", 12, "AT+NAME=", "设置字符长度不能大于12");
             LedAfter("setLed", grey);
             LedAfter("setLed", blue);

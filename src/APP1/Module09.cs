@@ -198,7 +198,8 @@ namespace APP1
 
 		
 		/// <summary>
-		/// Sends one command for each button. Only setName and setPassword check their input before sending.
+		/// Sends one command for each button. Only setName and setPassword check their input before
+		/// sending.
 		/// </summary>
 		private void onClickViewListener(object sender, EventArgs e)
 		{
