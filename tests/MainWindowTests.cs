@@ -1,9 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -307,14 +309,38 @@ namespace APP1.Tests
         [Test]
         public void DeviceChangeRescansOnlyWhileThePortIsClosed()
         {
-            Message removed = Message.Create(IntPtr.Zero, 0x219, (IntPtr)0x8004, IntPtr.Zero);
-            Ui.Do(() => typeof(Form).GetMethod("DefWndProc", Ui.Members).Invoke(form, new object[] { removed }));
-            Assert.IsTrue(Port.IsOpen);
+            ComboBox ports = Ui.Call(() => Get<ComboBox>("portname"));
+            string[] listed = Ui.Call(() => ports.Items.Cast<string>().ToArray());
+            Stop(StartModule());
+            Thread.Sleep(500);
+            Assert.IsTrue(Port.IsOpen, "a removal leaves the open port open");
+            CollectionAssert.AreEqual(listed, Ui.Call(() => ports.Items.Cast<string>().ToArray()));
             Click("oPen");
-            Ui.Do(() => Get<ComboBox>("portname").Items.Clear());
-            Ui.Do(() => typeof(Form).GetMethod("DefWndProc", Ui.Members).Invoke(form, new object[] { removed }));
+            Ui.Do(() => ports.Items.Clear());
+            Process module = StartModule();
+            Assert.IsTrue(Ui.WaitFor(() => ports.Items.Contains("/dev/ttyACM1")), "an arrival with no port listed rescans");
+            Choose("portname", "/dev/ttyACM1");
+            Stop(module);
+            Assert.IsTrue(Ui.WaitFor(() => !ports.Items.Contains("/dev/ttyACM1")), "a removal rescans");
             Assert.AreEqual("/dev/ttyACM0", Text("portname"));
             Assert.AreEqual("打开串口", Text("oPen"));
+        }
+
+        /// <summary>
+        /// A second module stand-in, plugged in at /dev/ttyACM1.
+        /// </summary>
+        private static Process StartModule()
+        {
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/module.py");
+            Process module = Process.Start(new ProcessStartInfo("python3", script + " /dev/ttyACM1") { UseShellExecute = false });
+            Assert.IsTrue(Ui.WaitFor(() => File.Exists("/dev/ttyACM1")), "the second module appears");
+            return module;
+        }
+
+        private static void Stop(Process module)
+        {
+            Process.Start(new ProcessStartInfo("kill", module.Id.ToString()) { UseShellExecute = false }).WaitForExit();
+            module.WaitForExit();
         }
     }
 }

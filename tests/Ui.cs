@@ -13,7 +13,7 @@ namespace APP1.Tests
 {
     /// <summary>
     /// The UI thread the tests run forms on, pumping as Application.Run does under Program.Main,
-    /// with the DataReceived stand-in raising the receive event as the launcher does.
+    /// with the launcher's stand-ins raising the receive event and the device-change message.
     /// </summary>
     static class Ui
     {
@@ -37,6 +37,7 @@ namespace APP1.Tests
             ready.WaitOne();
             invoker = control;
             DataReceivedPump.Start();
+            DeviceChangePump.Start();
         }
 
         public static T Call<T>(Func<T> function)
