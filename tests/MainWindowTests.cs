@@ -72,7 +72,7 @@ namespace APP1.Tests
             }
             Ui.Do(() => Get<ComboBox>("portname").Items.Add("/dev/ttyNONE"));
             Assert.AreEqual("串口切换失败", Ui.Message(() => Choose("portname", "/dev/ttyNONE")));
-            Assert.AreEqual("打开串口", Text("oPen"));
+            Assert.IsTrue(WaitForText("oPen", "打开串口"), "the port is closed after the box");
         }
 
         [Test]
