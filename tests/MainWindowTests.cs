@@ -102,6 +102,19 @@ namespace APP1.Tests
             Ui.Do(() => Get<ComboBox>("portname").Items.Clear());
             Ui.Do(() => Ui.Raise(Get<Control>("portname"), "OnClick", EventArgs.Empty));
             Assert.AreEqual("/dev/ttyACM0", Text("portname"));
+            Process module = StartModule();
+            try
+            {
+                Ui.Do(() => Ui.Raise(Get<Control>("portname"), "OnClick", EventArgs.Empty));
+                Choose("portname", "/dev/ttyACM1");
+                Ui.Do(() => Ui.Raise(Get<Control>("portname"), "OnClick", EventArgs.Empty));
+                Assert.AreEqual("/dev/ttyACM1", Text("portname"), "the open port stays chosen");
+                Assert.AreEqual("/dev/ttyACM1", Port.PortName);
+            }
+            finally
+            {
+                Stop(module);
+            }
         }
 
         [Test]
@@ -201,6 +214,10 @@ namespace APP1.Tests
             char typed;
             Assert.IsTrue(KeyRefused("loopSendTime", 'x', out typed));
             Assert.IsFalse(KeyRefused("loopSendTime", '5', out typed));
+            SetText("loopSendTime", "");
+            Check("loopSendDataCheck", true);
+            Assert.IsFalse(Ui.Call(() => Get<CheckBox>("loopSendDataCheck").Checked), "refused without a period");
+            Assert.IsTrue(Ui.Call(() => Get<Button>("send1").Enabled && Get<Button>("sendFile").Enabled));
             SetText("loopSendTime", "100");
             Check("loopSendDataCheck", true);
             Assert.IsFalse(Ui.Call(() => Get<Button>("send1").Enabled || Get<Button>("sendFile").Enabled));
@@ -242,8 +259,16 @@ namespace APP1.Tests
                     Click("sendFile");
                     Assert.IsTrue(Ui.WaitFor(() => Get<Button>("sendFile").Text == "发送文件"));
                     Assert.Less(int.Parse(Text("sendNumber")), 3000 + (1 << 20));
+
+                    Click("sendFile");
+                    Click("oPen");
+                    Assert.IsTrue(Ui.WaitFor(() => Get<Button>("sendFile").Text == "发送文件"), "a failed write ends the send");
+                    Assert.IsTrue(Ui.WaitFor(() =>
+                    {
+                        try { File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close(); return true; }
+                        catch (IOException) { return false; }
+                    }), "and closes the file");
                 }
-                Click("oPen");
                 Assert.AreEqual("请先打开串口", ClickForMessage("sendFile"));
             }
             finally

@@ -297,15 +297,19 @@ namespace APP1.Tests
         }
 
         [Test]
-        public void AReplyBeforeTheFirstTickIsHeldBackAndNotTakenAsARate()
+        public void AReplyBeforeTheFirstTickIsHeldBackAndEndsTheProbe()
         {
             ShowPanel(3);
             using (Peer peer = new Peer(command => null))
             {
                 UsePeer(peer);
+                SetText("showOrder", "");
+                SetText("txGet", "");
                 Click("seekBaudRate");
                 peer.Send(Encoding.ASCII.GetBytes("OK\r\n"));
-                Assert.IsTrue(WaitForText("showOrder", "查询失败", 5000));
+                Thread.Sleep(1000);
+                Assert.AreEqual("", Status, "the probe ends without trying a rate");
+                Assert.AreEqual(9600, Port.BaudRate);
                 Assert.AreEqual("", Text("txGet"));
             }
         }

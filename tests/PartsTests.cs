@@ -146,9 +146,20 @@ namespace APP1.Tests
                 Assert.IsNull(Ui.Message(() => Activator.CreateInstance(moduleDrive, true), 1000), "the lower-case name counts");
                 File.Move("C:/Windows/SysNative/drivers/ch341ser.sys", "C:/Windows/SysNative/drivers/xch341.sys");
                 StringAssert.Contains("未安装CH340驱动", Ui.Message(() => Activator.CreateInstance(moduleDrive, true)));
+                Directory.Delete("C:/Windows/SysNative", true);
+                Directory.CreateDirectory("C:/Windows/System32/drivers");
+                File.WriteAllBytes("C:/Windows/System32/drivers/CH341SER.SYS", new byte[0]);
+                bool made = false;
+                Assert.IsNull(Ui.Message(() => { Activator.CreateInstance(moduleDrive, true); made = true; }, 1000));
+                Assert.IsTrue(made, "without SysNative, System32 is read");
             }
             finally
             {
+                if (Directory.Exists("C:/Windows/System32"))
+                {
+                    Directory.Delete("C:/Windows/System32", true);
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(driver));
                 File.Delete("C:/Windows/SysNative/drivers/xch341.sys");
                 File.WriteAllBytes(driver, new byte[0]);
             }
@@ -164,6 +175,7 @@ namespace APP1.Tests
                 graphics.FillRectangle(Brushes.Blue, 50, 0, 50, 40);
             }
             Bitmap painted = new Bitmap(40, 20);
+            Bitmap once = new Bitmap(40, 20);
             Ui.Do(() =>
             {
                 LabelEx2 label = new LabelEx2();
@@ -176,6 +188,12 @@ namespace APP1.Tests
                 {
                     Ui.Raise(label, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 40, 20)));
                 }
+                using (Graphics graphics = Graphics.FromImage(once))
+                {
+                    graphics.DrawImage(background, new Rectangle(0, 0, 40, 20), 50, 10, 40, 20, GraphicsUnit.Pixel);
+                    graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                    graphics.DrawString("II", label.Font, Brushes.Black, new RectangleF(0, 0, 40, 20));
+                }
             });
             Assert.AreEqual(Color.Blue.ToArgb(), painted.GetPixel(38, 18).ToArgb(), "the slice at the label's place");
             bool text = false;
@@ -187,6 +205,13 @@ namespace APP1.Tests
                 }
             }
             Assert.IsTrue(text, "the text over it");
+            for (int x = 0; x < 40; x++)
+            {
+                for (int y = 0; y < 20; y++)
+                {
+                    Assert.AreEqual(once.GetPixel(x, y), painted.GetPixel(x, y), "the text is drawn once");
+                }
+            }
         }
     }
 }

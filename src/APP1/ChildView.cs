@@ -88,6 +88,7 @@ namespace APP1
                     // into the array at -1.
                     if(this.position -1 <0){
                         System.Console.WriteLine("数组溢出...");
+                        this.myTimer.stop();
                         isSearchModule = false;
                         return false;
                     }
@@ -224,6 +225,7 @@ namespace APP1
                     catch (Exception pe) {
                         Console.Write("捕捉到一个错误: " + pe.Message);
                     }
+                    return false;
                 }
             }
             else {
@@ -252,6 +254,7 @@ namespace APP1
             if (this.position >= this.baudRateArray.Length)
             {
                 isSearchModule = false;
+                endSeekBaud = 0;
                 showOrder.Text = "查询失败";
                 this.myTimer.stop();
                 return;
@@ -280,6 +283,7 @@ namespace APP1
             if (this.position >= this.baudRateArray.Length)
             {
                 isSearchModule = false;
+                endSeekBaud = 0;
                 showOrder.Text = "查询失败";
                 this.myTimer.stop();
                 try

@@ -13,7 +13,8 @@ namespace APP1
     class ModuleDrive
     {
         /// <summary>
-        /// Only logged. The files listed come from the SysNative path in loadData.
+        /// Read in loadData where the SysNative alias does not exist: a 64-bit process or 32-bit
+        /// Windows.
         /// </summary>
         private String drivePath = "C:\\Windows\\System32\\drivers\\";
         private List<String> fileArray = new List<string>();
@@ -55,7 +56,17 @@ namespace APP1
             // SysNative is the path a 32-bit process uses to reach the real 64-bit System32.
             // GetFiles throws if the folder cannot be read.
             DirectoryInfo driveFolder = new DirectoryInfo("C:\\Windows\\SysNative\\drivers");
-            foreach (FileInfo fileClass in driveFolder.GetFiles())
+            FileInfo[] driveFiles;
+            try
+            {
+                driveFiles = driveFolder.GetFiles();
+            }
+            catch (DirectoryNotFoundException)
+            {
+                // Without the alias (a 64-bit process or 32-bit Windows) System32 is the real one.
+                driveFiles = new DirectoryInfo(drivePath).GetFiles();
+            }
+            foreach (FileInfo fileClass in driveFiles)
             {
                 fileArray.Add(fileClass.Name);
             }

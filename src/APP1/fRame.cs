@@ -134,6 +134,7 @@ namespace APP1
         {
             String[] ss = SerialPort.GetPortNames();
             Console.WriteLine($"获取到端口数量: {ss.Length}");
+            String selected = portname.Text;
             portname.Items.Clear();
             Array.Sort(ss);
             portname.Items.AddRange(ss);
@@ -143,7 +144,8 @@ namespace APP1
                 // empty portname.Text then means "no port" elsewhere.
                 portname.Items.Add("");
             }
-            portname.SelectedIndex = portname.Items.Count > 0 ? 0 : -1;
+            // The chosen port stays chosen while it is still listed, so an open port is not moved.
+            portname.SelectedIndex = Math.Max(portname.Items.IndexOf(selected), 0);
         }
 
         /* 接收数据，显示在文本框中 */
@@ -253,10 +255,12 @@ namespace APP1
                         catch (Exception er)
                         {
                             Console.WriteLine(er.Message);
+                            mContext.Send(new SendOrPostCallback((ss) => MessageBox.Show($"发送失败，错误原因: {er.Message}", "提示")), null);
+                            return;
                         }
 
                         //显示发送讯息的长度
-                        mSend += Utility.getSendDataLength(payloadDataString, sendBytes, checkHexSend.Checked);
+                        Interlocked.Add(ref mSend, Utility.getSendDataLength(payloadDataString, sendBytes, checkHexSend.Checked));
 
                          mContext.Send(new SendOrPostCallback((ss) =>
                         {
@@ -550,7 +554,13 @@ namespace APP1
                 send1.Enabled = false;
                 sendFile.Enabled = false;
                 loopSendTime.Enabled = false;
-                int time = Int32.Parse(loopSendTime.Text);
+                int time;
+                // An empty or zero period starts no loop: unticking enables the controls again.
+                if (!Int32.TryParse(loopSendTime.Text, out time) || time < 1)
+                {
+                    loopSendDataCheck.Checked = false;
+                    return;
+                }
                 // Each tick calls send1_Click, so every tick goes through the same checks as a
                 // manual click.
                 mTimer.start(time,new EventHandler(send1_Click));
@@ -605,7 +615,7 @@ namespace APP1
                 }
                 else
                 {
-                    mSend += number;
+                    Interlocked.Add(ref mSend, number);
                     sendNumber.Text = mSend.ToString();
                     // The progress bar Maximum is 10000, so sentPercent is expected in 0..10000;
                     // half sent is 5000.

@@ -145,11 +145,13 @@ namespace fileManage
         private void threadRead(object o)
         {
             SerialPort serialPort = (SerialPort)o;
-
+            FileStream fs = null;
 
             try
             {
-                FileStream fs = new FileStream(fileName, FileMode.Open);
+                // Read access only, shared with writers, so a read-only file or one another
+                // program has open can still be sent.
+                fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
 
 
@@ -181,9 +183,21 @@ namespace fileManage
             }
             catch (Exception ex)
             {
-                // On any failure, including an open or write error, the -1 completion call is
-                // skipped.
+                // On any failure, including an open or write error, the file is closed and the -1
+                // completion call ends the send; once the window is gone that call fails too.
                 System.Console.WriteLine("Error: " + ex.Message);
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+                try
+                {
+                    updateMainUI.update(0, -1);
+                }
+                catch (Exception ue)
+                {
+                    System.Console.WriteLine("Error: " + ue.Message);
+                }
             }
 
         }

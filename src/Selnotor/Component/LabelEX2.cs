@@ -33,13 +33,10 @@ namespace Selnotor.Component
                     this.Location.X,this.Location.Y,this.Width,this.Height,GraphicsUnit.Pixel);
             }
                e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                // This brush is never disposed.
                 SolidBrush drawBrush = new SolidBrush(this.ForeColor);
                 e.Graphics.DrawString(this.Text,this.Font,drawBrush,
                     new RectangleF(0, 0, this.Width, this.Height));
-
-            // The base paint runs after the custom drawing, so anything it draws ends up on top.
-            base.OnPaint(e);
+                drawBrush.Dispose();
         }
 
     }
