@@ -136,7 +136,7 @@ namespace APP1.Tests
         public void DriverCheckFindsACh34FileOrAsksToDownload()
         {
             const string driver = "C:/Windows/SysNative/drivers/CH341SER.SYS";
-            Type moduleDrive = typeof(fRame).Assembly.GetType("APP1.ModuleDrive");
+            Type moduleDrive = typeof(Frame).Assembly.GetType("APP1.ModuleDrive");
             Directory.CreateDirectory(Path.GetDirectoryName(driver));
             File.WriteAllBytes(driver, new byte[0]);
             try

@@ -232,7 +232,7 @@ namespace APP1.Tests
     abstract class FormTest
     {
         protected static readonly string settingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "setting.ini");
-        protected fRame form;
+        protected Frame form;
 
         [TestFixtureSetUp]
         public void InstallDriver()
@@ -256,9 +256,9 @@ namespace APP1.Tests
             File.Delete(settingsFile);
         }
 
-        protected static fRame StartWindow()
+        protected static Frame StartWindow()
         {
-            fRame window = Ui.Call(() => { fRame f = new fRame(); f.Show(); return f; });
+            Frame window = Ui.Call(() => { Frame f = new Frame(); f.Show(); return f; });
             Assert.IsTrue(Ui.WaitFor(() => window.Controls.Find("oPen", true)[0].Text == "关闭串口"), "the port opens by itself");
             return window;
         }

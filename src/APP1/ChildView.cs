@@ -34,7 +34,7 @@ namespace APP1
 
         private bool isSearchModule;
 
-        private fRame context;
+        private Frame context;
 
         /// <summary>
         /// -1 means no baud change is pending.
@@ -54,7 +54,7 @@ namespace APP1
 
 
 
-        public ChildView(fRame context,int width) {
+        public ChildView(Frame context,int width) {
             this.context = context;
             this.groupVesselX = width;
             initVessel(context);
@@ -66,7 +66,7 @@ namespace APP1
             this.isCheckRts = isCheckRts;
         }
 
-        public void remove(fRame context) { 
+        public void remove(Frame context) { 
             context.Controls.Remove(this.groupVessel);
         }
 
@@ -316,7 +316,7 @@ namespace APP1
             }
         }
 
-        private void initVessel(fRame context) {
+        private void initVessel(Frame context) {
             this.groupVessel = new System.Windows.Forms.GroupBox();
 
             // 

@@ -34,7 +34,7 @@ namespace APP1
         /// </summary>
         private String[] baudRateArray = new String[] { "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200" }; 
 
-        public Module02(fRame context,int width) :base(context,width)
+        public Module02(Frame context,int width) :base(context,width)
         {
             initView();
         }

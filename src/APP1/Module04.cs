@@ -37,7 +37,7 @@ namespace APP1
         /// </summary>
         private String[] baudRateArray = new string[] { "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200", "230400", "460800", "921600" };
 
-        public Module04(fRame context, int width) : base(context, width)
+        public Module04(Frame context, int width) : base(context, width)
         {
             // Builds the controls on top of the shared groupVessel, baudRateSwitch and showOrder
             // that the base view supplies.

@@ -39,7 +39,7 @@ namespace APP1
         /// </summary>
         private string[] baudRateArray = new string[] { "2400", "4800", "9600", "19200", "38400", "57600", "115200", "230400", "460800", "921600" };
 
-        public Module05(fRame context, int width) : base(context, width)
+        public Module05(Frame context, int width) : base(context, width)
         {
             initView();
         }

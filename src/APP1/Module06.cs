@@ -24,7 +24,7 @@ namespace APP1
         private string cache = "";
         private string[] baudRateArray = new string[] { "1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200", "230400", "460800", "921600" };
 
-        public Module06(fRame context, int width) : base(context, width)
+        public Module06(Frame context, int width) : base(context, width)
         {
             initView();
             isRelax = true;

@@ -22,7 +22,7 @@ namespace APP1
         /// isRelax is set only after initView, so the controls already exist when the flag takes
         /// effect.
         /// </summary>
-        public Module07(fRame context, int width) : base(context, width)
+        public Module07(Frame context, int width) : base(context, width)
         {
             initView();
             isRelax = true;

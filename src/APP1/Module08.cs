@@ -9,7 +9,7 @@ namespace APP1
 	/// </summary>
 	internal class Module08 : ChildView
 	{
-		public Module08(fRame context, int width) : base(context, width)
+		public Module08(Frame context, int width) : base(context, width)
 		{
 			this.initView();
 		}

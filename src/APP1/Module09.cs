@@ -11,7 +11,7 @@ namespace APP1
 	internal class Module09 : ChildView
 	{
 		
-		public Module09(fRame context, int width) : base(context, width)
+		public Module09(Frame context, int width) : base(context, width)
 		{
 			this.initView();
 		}

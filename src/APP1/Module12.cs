@@ -34,7 +34,7 @@ namespace APP1
         private Button version;
         private TextBox inputChannel;
 
-        public Module12(fRame context, int width) : base(context, width)
+        public Module12(Frame context, int width) : base(context, width)
         {
             this.initView();
         }

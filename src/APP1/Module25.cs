@@ -43,7 +43,7 @@ namespace APP1
         private Button seekBaudRate;
         private Button exitOrder;
 
-        public Module25(fRame context, int width) : base(context, width)
+        public Module25(Frame context, int width) : base(context, width)
         {
             this.initView();
         }

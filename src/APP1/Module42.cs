@@ -39,7 +39,7 @@ namespace APP1
         /// baudRateSwitch and are parsed as the port rate.
         /// </summary>
         private String[] baudRateArray = {"1200", "2400", "4800", "9600", "19200", "38400", "57600", "115200", "230400"};
-        public Module42(fRame context, int width)
+        public Module42(Frame context, int width)
             : base(context, width)
         {
             initView();

@@ -10,12 +10,12 @@ namespace APP1
     class ModuleManage
     {
         private ChildView mChildView;
-        private fRame context;
+        private Frame context;
         private SerialPort serialPort;
         private ComboBox portname;
         private CheckBox isCheckRts;
         private int index = -1;
-        public ModuleManage(fRame context, SerialPort serialPort, ComboBox portname, CheckBox isCheckRts)
+        public ModuleManage(Frame context, SerialPort serialPort, ComboBox portname, CheckBox isCheckRts)
         {
             this.context = context;
             this.serialPort = serialPort;

@@ -13,7 +13,7 @@ namespace APP1
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new fRame());
+            Application.Run(new Frame());
         }
     }
 }

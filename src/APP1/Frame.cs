@@ -19,7 +19,7 @@ namespace APP1
     /// Main window. It owns the single SerialPort, handles settings, sending, loop and file sends,
     /// receive display, and port hot-plug.
     /// </summary>
-    public class fRame : Form,UpdateUI
+    public class Frame : Form,UpdateUI
     {
         private const int WM_DEVICE_CHANGE = 0x219;
         private const int DBT_DEVICEARRIVAL = 0x8000;
@@ -78,14 +78,14 @@ namespace APP1
         private System.Windows.Forms.Label label10;
         private System.Windows.Forms.Label label11;
 
-        public fRame()
+        public Frame()
         {
             InitializeComponent();
         }
 
 
         //窗体初始化
-        private void fRame_Load(Object sender, EventArgs e)
+        private void Frame_Load(Object sender, EventArgs e)
         {
             search_serial();
             storageManage = new StorageManage();
@@ -693,7 +693,7 @@ namespace APP1
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(fRame));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Frame));
             this.txGet = new System.Windows.Forms.TextBox();
             this.txSend1 = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
@@ -1278,7 +1278,7 @@ namespace APP1
             this.myComboBox1.TabIndex = 0;
             this.myComboBox1.SelectedIndexChanged += new System.EventHandler(this.MyComboBox1_SelectedIndexChanged);
             // 
-            // fRame
+            // Frame
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 14F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -1308,10 +1308,10 @@ namespace APP1
             this.ForeColor = System.Drawing.Color.Black;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
-            this.Name = "fRame";
+            this.Name = "Frame";
             this.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.Text = "HC-T串口助手";
-            this.Load += new System.EventHandler(this.fRame_Load);
+            this.Load += new System.EventHandler(this.Frame_Load);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             this.groupBox2.ResumeLayout(false);
