@@ -72,28 +72,28 @@ namespace APP1.Tests
             }
             Ui.Do(() => Get<ComboBox>("portname").Items.Add("/dev/ttyNONE"));
             Assert.AreEqual("串口切换失败", Ui.Message(() => Choose("portname", "/dev/ttyNONE")));
-            Assert.IsTrue(WaitForText("oPen", "打开串口"), "the port is closed after the box");
+            Assert.IsTrue(WaitForText("open", "打开串口"), "the port is closed after the box");
         }
 
         [Test]
         public void OpenAndCloseButtonTurnsTheIconAndRefusesWithoutAPort()
         {
-            Click("oPen");
+            Click("open");
             Assert.IsFalse(Port.IsOpen);
-            Assert.AreEqual("打开串口", Text("oPen"));
+            Assert.AreEqual("打开串口", Text("open"));
             Assert.AreEqual(Color.FromArgb(128, 128, 128), IconColour());
-            Click("oPen");
-            Assert.IsTrue(WaitForText("oPen", "关闭串口"));
+            Click("open");
+            Assert.IsTrue(WaitForText("open", "关闭串口"));
             Assert.IsTrue(Port.IsOpen);
             Assert.AreEqual(Color.FromArgb(0, 192, 0), IconColour());
 
-            Click("oPen");
+            Click("open");
             Ui.Do(() => { ComboBox ports = Get<ComboBox>("portname"); ports.Items.Add("/dev/ttyNONE"); ports.SelectedItem = "/dev/ttyNONE"; });
-            Assert.AreEqual("串口打开错误", ClickForMessage("oPen"));
+            Assert.AreEqual("串口打开错误", ClickForMessage("open"));
             Ui.Do(() => { ComboBox ports = Get<ComboBox>("portname"); ports.Items.Clear(); ports.Items.Add(""); ports.SelectedIndex = 0; });
-            Assert.AreEqual("没找到串口", ClickForMessage("oPen"));
+            Assert.AreEqual("没找到串口", ClickForMessage("open"));
             Assert.IsNull(Ui.Message(() => { }, 1000), "no open is tried without a port");
-            Assert.AreEqual("打开串口", Text("oPen"));
+            Assert.AreEqual("打开串口", Text("open"));
         }
 
         [Test]
@@ -135,7 +135,7 @@ namespace APP1.Tests
             Assert.AreEqual("不支持设置波特率1382400", ClickForMessage("send1"));
             SetText("txSend1", "AT+BAUDC");
             Assert.AreEqual("不支持设置波特率1382400", ClickForMessage("send1"));
-            Click("oPen");
+            Click("open");
             Assert.AreEqual("串口未打开", ClickForMessage("send1"));
             Assert.AreEqual("0", Text("sendNumber"));
         }
@@ -204,7 +204,7 @@ namespace APP1.Tests
             Assert.IsTrue(WaitForText("txGet", "OK"));
             Click("ClearReceivedBt");
             Assert.AreEqual(new[] { "", "0", "0" }, new[] { Text("txGet"), Text("receptionNumber"), Text("sendNumber") });
-            Click("cLear");
+            Click("clear");
             Assert.AreEqual("", Text("txSend1"));
         }
 
@@ -226,7 +226,7 @@ namespace APP1.Tests
             Assert.IsTrue(Ui.Call(() => Get<Button>("send1").Enabled && Get<Button>("sendFile").Enabled));
 
             Check("loopSendDataCheck", true);
-            Click("oPen");
+            Click("open");
             Assert.IsFalse(Ui.Call(() => Get<CheckBox>("loopSendDataCheck").Checked));
             Check("loopSendDataCheck", true);
             Assert.IsFalse(Ui.Call(() => Get<CheckBox>("loopSendDataCheck").Checked), "refused while the port is closed");
@@ -261,7 +261,7 @@ namespace APP1.Tests
                     Assert.Less(int.Parse(Text("sendNumber")), 3000 + (1 << 20));
 
                     Click("sendFile");
-                    Click("oPen");
+                    Click("open");
                     Assert.IsTrue(Ui.WaitFor(() => Get<Button>("sendFile").Text == "发送文件"), "a failed write ends the send");
                     Assert.IsTrue(Ui.WaitFor(() =>
                     {
@@ -340,7 +340,7 @@ namespace APP1.Tests
             Thread.Sleep(500);
             Assert.IsTrue(Port.IsOpen, "a removal leaves the open port open");
             CollectionAssert.AreEqual(listed, Ui.Call(() => ports.Items.Cast<string>().ToArray()));
-            Click("oPen");
+            Click("open");
             Ui.Do(() => ports.Items.Clear());
             Process module = StartModule();
             Assert.IsTrue(Ui.WaitFor(() => ports.Items.Contains("/dev/ttyACM1")), "an arrival with no port listed rescans");
@@ -348,7 +348,7 @@ namespace APP1.Tests
             Stop(module);
             Assert.IsTrue(Ui.WaitFor(() => !ports.Items.Contains("/dev/ttyACM1")), "a removal rescans");
             Assert.AreEqual("/dev/ttyACM0", Text("portname"));
-            Assert.AreEqual("打开串口", Text("oPen"));
+            Assert.AreEqual("打开串口", Text("open"));
         }
 
         /// <summary>

@@ -336,7 +336,7 @@ namespace APP1.Tests
         public void CommandsAndProbeAreRefusedWhileThePortIsClosed()
         {
             ShowPanel(0);
-            Click("oPen");
+            Click("open");
             SetText("showOrder", "");
             Assert.AreEqual("串口未打开", ClickForMessage("orderTest"));
             Assert.AreEqual("串口未打开", ClickForMessage("seekBaudRate"));

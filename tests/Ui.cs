@@ -259,7 +259,7 @@ namespace APP1.Tests
         protected static Frame StartWindow()
         {
             Frame window = Ui.Call(() => { Frame f = new Frame(); f.Show(); return f; });
-            Assert.IsTrue(Ui.WaitFor(() => window.Controls.Find("oPen", true)[0].Text == "关闭串口"), "the port opens by itself");
+            Assert.IsTrue(Ui.WaitFor(() => window.Controls.Find("open", true)[0].Text == "关闭串口"), "the port opens by itself");
             return window;
         }
 

@@ -47,14 +47,14 @@ namespace APP1
         private System.Windows.Forms.ComboBox datalen;
         private System.Windows.Forms.ComboBox crclen;
         private System.Windows.Forms.ComboBox stoplen;
-        private System.Windows.Forms.Button oPen;
+        private System.Windows.Forms.Button open;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.GroupBox groupBox2;
         private System.Windows.Forms.GroupBox groupBox3;
         private System.IO.Ports.SerialPort serialPort;
         private System.Windows.Forms.Button ClearReceivedBt;
         private System.Windows.Forms.Button send1;
-        private System.Windows.Forms.Button cLear;
+        private System.Windows.Forms.Button clear;
         private System.Windows.Forms.GroupBox groupBox4;
         private System.Windows.Forms.CheckBox isCheckRts;
         private System.Windows.Forms.Label receptionNumber;
@@ -115,7 +115,7 @@ namespace APP1
             fileNameBack.Visible = false;
             // This call needs storageManage already read and moduleManage created. Setting the
             // module index raises SelectedIndexChanged, which calls moduleManage.showView.
-            Form1_Load(null, null);
+            MyComboBox1_Load(null, null);
             // An empty name is the placeholder search_serial adds when no port exists, so
             // auto-open happens only when a real port was found.
             if (!portname.Text.Equals(""))
@@ -125,7 +125,7 @@ namespace APP1
             }
         
             // Settings are saved when the form closes.
-            FormClosing += Form1_FormClosing;
+            FormClosing += Frame_FormClosing;
             new ModuleDrive();
         }
 
@@ -149,7 +149,7 @@ namespace APP1
         }
 
         /* 接收数据，显示在文本框中 */
-        private void sErialport_receive(Object sender, SerialDataReceivedEventArgs e)
+        private void serialPort_receive(Object sender, SerialDataReceivedEventArgs e)
         {
             // DataReceived is raised on a worker thread, so the read and every control update are
             // marshalled onto the UI thread with Invoke.
@@ -355,7 +355,7 @@ namespace APP1
                 {
                     icomConnect.Image = Resources.green;
                     Console.WriteLine("打开串口成功...");
-                    oPen.Text = "关闭串口";
+                    open.Text = "关闭串口";
                 }), null);
             }
             catch 
@@ -370,7 +370,7 @@ namespace APP1
             try
             {
                 icomConnect.Image = Resources.gray;
-                oPen.Text = "打开串口";
+                open.Text = "打开串口";
                 // Loop sending is stopped before closing so the timer does not keep firing sends
                 // at a closed port.
                 if(loopSendDataCheck.Checked && mTimer != null)
@@ -388,7 +388,7 @@ namespace APP1
         }
 
         /* 清除发送区的数据 */
-        private void cLear_Click(Object sender, EventArgs e)
+        private void clear_Click(Object sender, EventArgs e)
         {
             txSend1.Text = "";
         }
@@ -449,7 +449,7 @@ namespace APP1
             }
 
         }
-        private void onGorgrLineClickListener(Object sender, EventArgs e)
+        private void onPortNameClickListener(Object sender, EventArgs e)
         {
             Console.WriteLine("点击搜索串口..");
             search_serial();
@@ -651,7 +651,7 @@ namespace APP1
             Console.WriteLine("选中: " + myComboBox1.SelectedIndex);
             moduleManage.showView(myComboBox1.SelectedIndex);
         }
-        private void Form1_Load(Object sender, EventArgs e)
+        private void MyComboBox1_Load(Object sender, EventArgs e)
         {
             myComboBox1.Items.Add(new MyItem("HC-04", Resources.HC_04S));
             myComboBox1.Items.Add(new MyItem("HC-09", Resources.HC_09));
@@ -673,7 +673,7 @@ namespace APP1
             System.Diagnostics.Process.Start("http://www.vendor.example/home");
         }
 
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void Frame_FormClosing(object sender, FormClosingEventArgs e)
         {
             storageManage.setHwParam(bandrate.Text, datalen.Text, stoplen.Text, crclen.Text);
             storageManage.setSwitch(isCheckRts.Checked,checkHexShowBox.Checked,checkHexSend.Checked,checkNewLine.Checked);
@@ -706,11 +706,11 @@ namespace APP1
             this.datalen = new System.Windows.Forms.ComboBox();
             this.crclen = new System.Windows.Forms.ComboBox();
             this.stoplen = new System.Windows.Forms.ComboBox();
-            this.oPen = new System.Windows.Forms.Button();
+            this.open = new System.Windows.Forms.Button();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.send1 = new System.Windows.Forms.Button();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
-            this.cLear = new System.Windows.Forms.Button();
+            this.clear = new System.Windows.Forms.Button();
             this.groupBox3 = new System.Windows.Forms.GroupBox();
             this.icomConnect = new System.Windows.Forms.PictureBox();
             this.ClearReceivedBt = new System.Windows.Forms.Button();
@@ -840,7 +840,7 @@ namespace APP1
             this.portname.Size = new System.Drawing.Size(79, 21);
             this.portname.TabIndex = 9;
             this.portname.SelectedIndexChanged += new System.EventHandler(this.portname_SelectedIndexChanged);
-            this.portname.Click += new System.EventHandler(this.onGorgrLineClickListener);
+            this.portname.Click += new System.EventHandler(this.onPortNameClickListener);
             // 
             // bandrate
             // 
@@ -916,18 +916,18 @@ namespace APP1
             this.stoplen.TabIndex = 13;
             this.stoplen.SelectedIndexChanged += new System.EventHandler(this.stoplen_SelectedIndexChanged);
             // 
-            // oPen
+            // open
             // 
-            this.oPen.Font = new System.Drawing.Font("楷体", 9.5F);
-            this.oPen.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
-            this.oPen.Location = new System.Drawing.Point(19, 165);
-            this.oPen.Name = "oPen";
-            this.oPen.Size = new System.Drawing.Size(96, 30);
-            this.oPen.TabIndex = 15;
-            this.oPen.Text = "打开串口";
-            this.oPen.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-            this.oPen.UseVisualStyleBackColor = true;
-            this.oPen.Click += new System.EventHandler(this.setPort);
+            this.open.Font = new System.Drawing.Font("楷体", 9.5F);
+            this.open.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.open.Location = new System.Drawing.Point(19, 165);
+            this.open.Name = "open";
+            this.open.Size = new System.Drawing.Size(96, 30);
+            this.open.TabIndex = 15;
+            this.open.Text = "打开串口";
+            this.open.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.open.UseVisualStyleBackColor = true;
+            this.open.Click += new System.EventHandler(this.setPort);
             // 
             // groupBox1
             // 
@@ -969,27 +969,27 @@ namespace APP1
             this.groupBox2.TabStop = false;
             this.groupBox2.Text = "接收区";
             // 
-            // cLear
+            // clear
             // 
-            this.cLear.FlatStyle = System.Windows.Forms.FlatStyle.System;
-            this.cLear.Font = new System.Drawing.Font("楷体", 9F);
-            this.cLear.Location = new System.Drawing.Point(78, 201);
-            this.cLear.Name = "cLear";
-            this.cLear.Size = new System.Drawing.Size(60, 30);
-            this.cLear.TabIndex = 19;
-            this.cLear.Text = "清空发送";
-            this.cLear.UseVisualStyleBackColor = true;
-            this.cLear.Click += new System.EventHandler(this.cLear_Click);
+            this.clear.FlatStyle = System.Windows.Forms.FlatStyle.System;
+            this.clear.Font = new System.Drawing.Font("楷体", 9F);
+            this.clear.Location = new System.Drawing.Point(78, 201);
+            this.clear.Name = "clear";
+            this.clear.Size = new System.Drawing.Size(60, 30);
+            this.clear.TabIndex = 19;
+            this.clear.Text = "清空发送";
+            this.clear.UseVisualStyleBackColor = true;
+            this.clear.Click += new System.EventHandler(this.clear_Click);
             // 
             // groupBox3
             // 
             this.groupBox3.Controls.Add(this.icomConnect);
             this.groupBox3.Controls.Add(this.ClearReceivedBt);
             this.groupBox3.Controls.Add(this.label3);
-            this.groupBox3.Controls.Add(this.cLear);
+            this.groupBox3.Controls.Add(this.clear);
             this.groupBox3.Controls.Add(this.label1);
             this.groupBox3.Controls.Add(this.label2);
-            this.groupBox3.Controls.Add(this.oPen);
+            this.groupBox3.Controls.Add(this.open);
             this.groupBox3.Controls.Add(this.label4);
             this.groupBox3.Controls.Add(this.label5);
             this.groupBox3.Controls.Add(this.stoplen);
@@ -1029,7 +1029,7 @@ namespace APP1
             // 
             // serialPort
             // 
-            this.serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.sErialport_receive);
+            this.serialPort.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(this.serialPort_receive);
             // 
             // groupBox4
             // 
