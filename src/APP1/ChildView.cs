@@ -20,7 +20,7 @@ namespace APP1
         protected TextBox showOrder;
        
         protected SerialPort serialPort;
-        protected ComboBox portName;
+        protected ComboBox baudRateBox;
         protected CheckBox isCheckRts;
         protected MyTimer myTimer;
         protected ComboBox baudRateSwitch;
@@ -60,9 +60,9 @@ namespace APP1
             initVessel(context);
         }
 
-        public void setParameter(SerialPort serialPort,ComboBox portName,CheckBox isCheckRts) {
+        public void setParameter(SerialPort serialPort,ComboBox baudRateBox,CheckBox isCheckRts) {
             this.serialPort = serialPort;
-            this.portName = portName;
+            this.baudRateBox = baudRateBox;
             this.isCheckRts = isCheckRts;
         }
 
@@ -94,7 +94,7 @@ namespace APP1
                     }
                     this.myTimer.stop();
                     showOrder.Text = "波特率是: " + baudRateArray[position - 1];
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[position - 1]);
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[position - 1]);
                     // Blocks the calling thread for 200 ms.
                     Thread.Sleep(200);
                     isSearchModule = false;

@@ -60,8 +60,8 @@ namespace APP1
             // when the reply starts with "OK" followed by the chosen rate.
             if (baudRateCheckPosition != (-1)) {
                 if (data.IndexOf("OK" + baudRateArray[baudRateCheckPosition])  == 0) {
-                    // This looks the rate up in portName's items and applies it to serialPort.
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                    // This looks the rate up in baudRateBox's items and applies it to serialPort.
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                     serialPort.BaudRate = Int32.Parse(baudRateArray[baudRateCheckPosition]);
                     // Reset so that later replies do not switch the rate again.
                     baudRateCheckPosition = -1;

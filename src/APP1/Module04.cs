@@ -416,7 +416,7 @@ namespace APP1
                     // Waits briefly before the host changes its own baud rate, so the change does
                     // not happen while the module's confirmation is still arriving.
                     Thread.Sleep(100);
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                     // The host port moves to the rate the module confirmed, so later commands are
                     // sent at the module's new speed.
                     this.serialPort.BaudRate = int.Parse(baudRateArray[baudRateCheckPosition]);

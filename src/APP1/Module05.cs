@@ -71,7 +71,7 @@ namespace APP1
                         //  切换到模块的波特率
                         isCheckRts.BeginInvoke(new Action(() =>
                         {
-                            this.portName.SelectedIndex = this.portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                            this.baudRateBox.SelectedIndex = this.baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                             this.serialPort.BaudRate = int.Parse(baudRateArray[baudRateCheckPosition]);
                             // Cleared so a later "OK" does not switch the rate a second time.
                             this.baudRateCheckPosition = -1;

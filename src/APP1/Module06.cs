@@ -54,7 +54,7 @@ namespace APP1
                 {
                     // The selection is looked up by the rate string itself. If that string is not
                     // among the items, IndexOf gives -1, which clears the selection.
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                     // Switches the local port to the rate the module answered at. After that,
                     // cache and the probe index are reset so later replies are not taken as
                     // another match.

@@ -47,7 +47,7 @@ namespace APP1
                 {
                     // If the rate string is not among the items, IndexOf gives -1 and the
                     // selection is cleared.
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                     // Adopts the matched rate on the local port. The lines that follow end the
                     // probe and drop the accumulated text.
                     serialPort.BaudRate = int.Parse(baudRateArray[baudRateCheckPosition]);

@@ -53,9 +53,9 @@ namespace APP1
 				// probed.
 				if (data.IndexOf(this.baudRateArray[this.baudRateCheckPosition]) == 0 || this.cache.IndexOf(this.baudRateArray[this.baudRateCheckPosition]) == 0)
 				{
-					// IndexOf gives -1 if portName does not list this rate, and that clears the
+					// IndexOf gives -1 if baudRateBox does not list this rate, and that clears the
 					// selection. The port itself is still switched on the next line.
-					this.portName.SelectedIndex = this.portName.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
+					this.baudRateBox.SelectedIndex = this.baudRateBox.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
 					this.serialPort.BaudRate = int.Parse(this.baudRateArray[this.baudRateCheckPosition]);
 					// Resetting to -1 ends the probe, so later replies cannot change the rate
 					// again.

@@ -41,9 +41,9 @@ namespace APP1
 			// The -1 check runs before the index is used, so the array is never read at -1.
 			if (this.baudRateCheckPosition != -1 && data.IndexOf("OK+BAUD=" + this.baudRateArray[this.baudRateCheckPosition]) == 0)
 			{
-				// If portName does not list the rate, the selection is cleared, but the port speed
+				// If baudRateBox does not list the rate, the selection is cleared, but the port speed
 				// is still changed.
-				this.portName.SelectedIndex = this.portName.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
+				this.baudRateBox.SelectedIndex = this.baudRateBox.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
 				this.serialPort.BaudRate = int.Parse(this.baudRateArray[this.baudRateCheckPosition]);
 				this.baudRateCheckPosition = -1;
 			}

@@ -200,7 +200,7 @@ namespace APP1
                 // Also accepts a reply whose leading "O" was lost, such as "K+B9600".
                 if ((data.IndexOf("K+B" + this.baudRateArray[this.baudRateCheckPosition]) == 0) || (data.IndexOf("OK+B" + this.baudRateArray[this.baudRateCheckPosition]) == 0))
                 {
-                    this.portName.SelectedIndex = this.portName.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
+                    this.baudRateBox.SelectedIndex = this.baudRateBox.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
                     // The port switches to the rate that answered, e.g. index 3 gives 9600.
                     this.serialPort.BaudRate = int.Parse(this.baudRateArray[this.baudRateCheckPosition]);
                     // Cycles RTS so the module leaves command mode at the rate just found.

@@ -294,7 +294,7 @@ namespace APP1
                 // Without a probe running, the banner is ignored and the port rate stays as it is.
                 if (this.baudRateCheckPosition != -1)
                 {
-                    this.portName.SelectedIndex = this.portName.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
+                    this.baudRateBox.SelectedIndex = this.baudRateBox.Items.IndexOf(this.baudRateArray[this.baudRateCheckPosition]);
                     this.serialPort.BaudRate = int.Parse(this.baudRateArray[this.baudRateCheckPosition]);
                     // Resetting to -1 stops later banners from switching the rate again.
                     this.baudRateCheckPosition = -1;

@@ -88,7 +88,7 @@ namespace APP1
                     // On a match the rate combo box and the open port move to the found rate. For
                     // example, index 7 gives 115200. The position is then cleared so later replies
                     // do not match again.
-                    portName.SelectedIndex = portName.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
+                    baudRateBox.SelectedIndex = baudRateBox.Items.IndexOf(baudRateArray[baudRateCheckPosition]);
                     serialPort.BaudRate = int.Parse(baudRateArray[baudRateCheckPosition]);
                     baudRateCheckPosition = -1; 
                 }

@@ -12,14 +12,14 @@ namespace APP1
         private ChildView mChildView;
         private Frame context;
         private SerialPort serialPort;
-        private ComboBox portname;
+        private ComboBox baudRateBox;
         private CheckBox isCheckRts;
         private int index = -1;
-        public ModuleManage(Frame context, SerialPort serialPort, ComboBox portname, CheckBox isCheckRts)
+        public ModuleManage(Frame context, SerialPort serialPort, ComboBox baudRateBox, CheckBox isCheckRts)
         {
             this.context = context;
             this.serialPort = serialPort;
-            this.portname = portname;
+            this.baudRateBox = baudRateBox;
             this.isCheckRts = isCheckRts;
         }
         /// <summary>
@@ -99,8 +99,8 @@ namespace APP1
             }
             if (mChildView != null)
             {
-                // The shared port, port combo box and RTS checkbox are passed to each new panel.
-                mChildView.setParameter(serialPort, portname, isCheckRts); 
+                // The shared port, baud rate box and RTS checkbox are passed to each new panel.
+                mChildView.setParameter(serialPort, baudRateBox, isCheckRts); 
             }
             index = position;
         }
