@@ -82,7 +82,7 @@ namespace APP1
             if (isSearchModule) {
                 // position was already advanced past the rate that was sent, so the rate that
                 // answered is at position - 1.
-                if (discer(data) || compatible(data))
+                if (discern(data) || compatible(data))
                 {
                     // A reply that arrives before the first tick has sent anything must not index
                     // into the array at -1.
@@ -290,8 +290,8 @@ namespace APP1
                 {
                     serialPort.RtsEnable = this.isCheckRts.Checked;
                 }
-                catch (Exception pand) {
-                    System.Console.WriteLine("捕捉到一个异常: " + pand.Message);
+                catch (Exception pe) {
+                    System.Console.WriteLine("捕捉到一个异常: " + pe.Message);
                 }
                 return;
             }
@@ -370,7 +370,7 @@ namespace APP1
             if (cache.Equals("O") && data.IndexOf("K") != -1) { return true; }
             return false;
         }
-        private bool discer(String data)
+        private bool discern(String data)
         {
             // Any reply containing "OK" or the local-control banner counts as a match.
             return  data.IndexOf("OK") != -1 || data.IndexOf("ENTERED LOCAL CONTROL MODE") != -1;

@@ -510,8 +510,7 @@ namespace APP1
             if (checkHexShowBox.Checked)
             {
                 Console.WriteLine("接收到数据: " + txGet.Text);
-                String s = Utility.getHexString(txGet.Text);
-                txGet.Text = s;
+                txGet.Text = Utility.getHexString(txGet.Text);
             }
             else//16进制转字符串
             {

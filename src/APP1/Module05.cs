@@ -332,25 +332,25 @@ namespace APP1
         }
 
         /** 设置发送数据 **/
-        private void setSend(String data, Boolean b)
+        private void setSend(String data, Boolean isSetModule)
         {
             // RTS must be high before the command is sent; setRts sleeps 200 ms if it had to raise
             // it.
             this.setRts();
-            // b marks a command that changes a setting, which makes the next "OK" restart the
+            // isSetModule marks a command that changes a setting, which makes the next "OK" restart the
             // module.
-            this.isSetModule = b;
+            this.isSetModule = isSetModule;
             // The CRLF terminator is added here, so callers pass the bare command.
-            bool a = this.moduleSendData(data + "\r\n", false);
+            bool isSent = this.moduleSendData(data + "\r\n", false);
             // The text added here is shown to the user only and is never sent.
             data += "\r\n操作:按住红键+AT指令\r\n+换行+松开红键";
-            if (b)
+            if (isSetModule)
             {
                 data += "+断电(已完成)";
             }
        
             // showOrder is updated only when the send succeeded.
-            if (a)
+            if (isSent)
             {
                 this.showOrder.Text = data;
             }
@@ -386,7 +386,7 @@ namespace APP1
                 }));
 
                 // 记录是否使用rts
-                Boolean isCheckRtsDouble = this.isCheckRts.Checked;
+                Boolean wasCheckRts = this.isCheckRts.Checked;
 
                 Thread.Sleep(300);
                 this.isCheckRts.BeginInvoke(new Action(() =>
@@ -395,7 +395,7 @@ namespace APP1
                     this.serialPort.RtsEnable = false;
                 }));
 
-                if (isCheckRtsDouble)
+                if (wasCheckRts)
                 {
                     // The longer low period is used only when RTS will be raised again afterwards.
                     Thread.Sleep(700);
@@ -404,7 +404,7 @@ namespace APP1
                 // 恢复选中状态
                 this.isCheckRts.BeginInvoke(new Action(() =>
                 {
-                    if (isCheckRtsDouble)
+                    if (wasCheckRts)
                     {
                         // RTS comes back only if the user had RTS checked; otherwise it stays low.
                         this.isCheckRts.Checked = true;

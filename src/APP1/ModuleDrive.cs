@@ -27,20 +27,19 @@ namespace APP1
 
         private void testData()
         {
-            bool isQr = false;
+            bool isFound = false;
             foreach (string fileStr in fileArray)
             {
                 // Matches file names that start with CH34 or ch34, which covers both letter cases.
                 if (fileStr.IndexOf("CH34") == 0 || fileStr.IndexOf("ch34") == 0)
                 {
-                    isQr = true;
+                    isFound = true;
                     Console.WriteLine("装好驱动: " + fileStr);                
                 }
             }
-            if (!isQr)
+            if (!isFound)
             {
-                MessageBoxButtons buttonYesno = MessageBoxButtons.YesNo;
-                if (MessageBox.Show("本软件需要和CH340驱动配合使用\n检测到此电脑未安装CH340驱动，是否现在前往下载CH340驱动?", "提示", buttonYesno) == DialogResult.Yes)
+                if (MessageBox.Show("本软件需要和CH340驱动配合使用\n检测到此电脑未安装CH340驱动，是否现在前往下载CH340驱动?", "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     Process.Start("http://www.vendor.example/downloads/CH341SER.rar");
                 }

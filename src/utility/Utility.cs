@@ -96,12 +96,12 @@ namespace utility
                 return newArray;
             }
 
-            int trench = 0;
+            int newIndex = 0;
             for (int index = 0; index < array.Length; index++){
                 if (!array[index].Equals("COM1") &&
                     !array[index].Equals("COM2")) {
-                    newArray[trench] = array[index];
-                    trench++;
+                    newArray[newIndex] = array[index];
+                    newIndex++;
                 }
                
             }
