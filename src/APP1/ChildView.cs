@@ -120,7 +120,7 @@ namespace APP1
         }
 
 
-        protected void seekModuleBuadRate(int time, String[] array, String orderTest){
+        protected void seekModuleBaudRate(int time, String[] array, String orderTest){
 
             if (isSearchModule) {
                 return;
@@ -147,7 +147,7 @@ namespace APP1
             context.setAtInquire();
         }
 
-        protected void seek12ModuleBuadRate(int time, String[] array, String orderTest)
+        protected void seek12ModuleBaudRate(int time, String[] array, String orderTest)
         {
 
             if (isSearchModule)

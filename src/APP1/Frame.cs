@@ -27,7 +27,7 @@ namespace APP1
         private int mReception = 0;
         private int mSend = 0;
         private MyTimer mTimer;
-        private FileManage mFileMangae;
+        private FileManage mFileManage;
         private SynchronizationContext mContext;
         private ModuleManage moduleManage;
         private StorageManage storageManage;
@@ -106,9 +106,9 @@ namespace APP1
             serialPort.RtsEnable = true;
             serialPort.Encoding = Encoding.GetEncoding("GB2312");
             mTimer = new MyTimer();
-            mFileMangae = new FileManage();
+            mFileManage = new FileManage();
             moduleManage = new ModuleManage(this,serialPort,bandrate,isCheckRts);
-            mFileMangae.setUpdateUICallback(this);
+            mFileManage.setUpdateUICallback(this);
             // The UI context must be captured here, on the UI thread, before the openPort thread
             // below uses it.
             mContext = SynchronizationContext.Current;
@@ -575,9 +575,9 @@ namespace APP1
         }
         private void openFile_Click(Object sender, EventArgs e)
         {
-            mFileMangae.openFile();
+            mFileManage.openFile();
             fileNameBack.Visible = true;
-            showFileName.Text = mFileMangae.getFileName();
+            showFileName.Text = mFileManage.getFileName();
         }
         private void sendFile_Click(Object sender, EventArgs e)
         {
@@ -588,14 +588,14 @@ namespace APP1
                     MessageBox.Show("请先打开串口", "提示");
                     return;
                 }
-                if (mFileMangae.sendFile(serialPort))
+                if (mFileManage.sendFile(serialPort))
                 {
                     fileNameBack.Visible = false;
                     sendFile.Text = "停止发送";
                 }
             }else if (sendFile.Text.Equals("停止发送"))
             {
-                mFileMangae.stopSend();
+                mFileManage.stopSend();
             }
         }
 

@@ -299,7 +299,7 @@ namespace APP1
                     break;
                     case "seekBaudRate":
                     // Probes each rate in baudRateArray with a bare "AT", 300 ms apart.
-                    seekModuleBuadRate(300,baudRateArray,"AT");
+                    seekModuleBaudRate(300,baudRateArray,"AT");
                     break;
                     case "setPassword":
                     if (testLength(inputPassword.Text)) {

@@ -286,7 +286,7 @@ namespace APP1
             switch ((sender as Button).Name)
             {
                 // 波特率查询
-                case "seekBaudRate": seek12ModuleBuadRate(500, this.baudRateArray, "AT"); break;
+                case "seekBaudRate": seek12ModuleBaudRate(500, this.baudRateArray, "AT"); break;
 
                 // 设置波特率
                 case "setBaudRate": setSendData("AT+BAUD=" + this.baudRateSwitch.Text, false); break;

@@ -295,7 +295,7 @@ namespace APP1
                     this.setRts();
                     // This module expects the probe to end with CRLF, unlike Module04's bare "AT";
                     // RTS is raised first, as for every command here.
-                    this.seek12ModuleBuadRate(500, this.baudRateArray, "AT\r\n");
+                    this.seek12ModuleBaudRate(500, this.baudRateArray, "AT\r\n");
                     break;
 
                 case "setBaudRate":

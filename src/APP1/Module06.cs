@@ -266,7 +266,7 @@ namespace APP1
                 // 测试指令
                 case nameof(orderTest): setSend("AT", false); break;
                 // 波特率查询
-                case nameof(seekBaudRate): seekModuleBuadRate(650, baudRateArray, "AT"); break;
+                case nameof(seekBaudRate): seekModuleBaudRate(650, baudRateArray, "AT"); break;
                 // 设置波特率
                 case nameof(setBaudRate): setSend(getOrder(baudRateSwitch.Text), false); break;
                 // 设置模块从机

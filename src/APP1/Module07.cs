@@ -190,7 +190,7 @@ namespace APP1
                 // 测试指令
                 case nameof(orderTest): setSend("AT"); break;
                 // 波特率查询
-                case nameof(seekBaudRate): seekModuleBuadRate(650, baudRateArray, "AT"); break;
+                case nameof(seekBaudRate): seekModuleBaudRate(650, baudRateArray, "AT"); break;
                 // 设置波特率
                 case nameof(setBaudRate): setSend(getOrder(baudRateSwitch.Text)); break;
                 // 设置蓝牙名称

@@ -223,7 +223,7 @@ namespace APP1
 			case "seekBaudRate":
 				// Probes each rate in baudRateArray by sending "AT", with 400 as the interval
 				// argument. receptionData picks up the rate that answers.
-				this.seekModuleBuadRate(400, this.baudRateArray, "AT");
+				this.seekModuleBaudRate(400, this.baudRateArray, "AT");
 				return;
 			case "setBaudRate":
 				this.setSend("AT+BAUD=" + this.baudRateSwitch.Text, false);

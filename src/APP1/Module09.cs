@@ -235,7 +235,7 @@ namespace APP1
 				return;
 			case "seekBaudRate":
 				// Probes with a 500 interval argument, where Module08 uses 400.
-				this.seekModuleBuadRate(500, this.baudRateArray, "AT");
+				this.seekModuleBaudRate(500, this.baudRateArray, "AT");
 				return;
 			case "setPassword":
 				if (this.testPin(this.inputPassword.Text))

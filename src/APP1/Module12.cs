@@ -153,7 +153,7 @@ namespace APP1
                     this.setRts();
                     // The probe waits 500 between attempts. When a reply matches, receptionData
                     // locks the port to that rate.
-                    base.seek12ModuleBuadRate(500, this.baudRateArray, "AT");
+                    base.seek12ModuleBaudRate(500, this.baudRateArray, "AT");
                     break;
 
                 case "orderTest":

@@ -220,7 +220,7 @@ namespace APP1
                     this.cache = "";
                     // Probes with "+++" instead of "AT". The match is the "ENTERED LOCAL CONTROL
                     // MODE" banner handled in receptionData.
-                    base.seek12ModuleBuadRate(500, this.baudRateArray, "+++");
+                    base.seek12ModuleBaudRate(500, this.baudRateArray, "+++");
                     return;
 
                 case "openOrder":

@@ -297,7 +297,7 @@ namespace APP1
                     // Probes the module by sending AT at each rate in baudRateArray, with 500 as
                     // the first argument. Replies are matched in receptionData through
                     // baudRateCheckPosition.
-                    seekModuleBuadRate(500, baudRateArray,"AT");
+                    seekModuleBaudRate(500, baudRateArray,"AT");
                     break;
                 case "setBaudRate":
                     setSend("AT+UART=" + baudRateSwitch.Text, false);
