@@ -14,8 +14,7 @@ namespace APP1
         private Button allDataReset;
         /// <summary>
         /// Collects reply text across chunks, so the command-mode banner is still detected when it
-        /// arrives split. The cache is only cleared when a baud probe starts, so it grows with
-        /// every reply.
+        /// arrives split. It is cleared when a baud probe starts and once the banner is found.
         /// </summary>
         private string cache = "";
         private Button connectRoute;
@@ -280,14 +279,15 @@ namespace APP1
         }
 
         /// <summary>
-        /// The banner must be at the start of either the new chunk or the whole cache. If the cache
-        /// starts with other text, only a chunk that begins with the banner matches.
+        /// The banner must be at the start of the new chunk or anywhere in the cache, so a banner
+        /// split across chunks after other text still matches.
         /// </summary>
         protected override void receptionData(string data)
         {
             this.cache = this.cache + data;
-            if ((data.IndexOf("ENTERED LOCAL CONTROL MODE") == 0) || (this.cache.IndexOf("ENTERED LOCAL CONTROL MODE") == 0))
+            if ((data.IndexOf("ENTERED LOCAL CONTROL MODE") == 0) || (this.cache.IndexOf("ENTERED LOCAL CONTROL MODE") != -1))
             {
+                this.cache = "";
                 // Short pause before switching rates so the module finishes sending at the old
                 // rate.
                 Thread.Sleep(100);
