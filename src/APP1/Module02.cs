@@ -232,7 +232,7 @@ namespace APP1
             this.inputName.Size = new System.Drawing.Size(93,23);
             this.inputName.TabIndex = 13;
 
-            //inputPassWord
+            //inputPassword
             this.inputPassword.Font = new System.Drawing.Font("楷体", 10F);
             this.inputPassword.Location = new System.Drawing.Point(106, 239);
             this.inputPassword.Name = "inputPassword";
@@ -337,38 +337,38 @@ namespace APP1
         /// An unlisted rate returns just "AT+".
         /// </summary>
         private String getOrder(String baudRate){
-            String orderLow = "AT+";
+            String order = "AT+";
 
             switch (baudRate) {
                 case "1200":
-                    orderLow += "BAUD1";
+                    order += "BAUD1";
                     break;
                 case "2400":
-                    orderLow += "BAUD2";
+                    order += "BAUD2";
                     break;
                 case "4800":
-                    orderLow += "BAUD3";
+                    order += "BAUD3";
                     break;
                 case "9600":
 
-                    orderLow += "BAUD4";
+                    order += "BAUD4";
                     break;
                 case "19200":
-                    orderLow += "BAUD5";
+                    order += "BAUD5";
                     break;
                 case "38400":
-                    orderLow += "BAUD6";
+                    order += "BAUD6";
                     break;
                 case "57600":
-                    orderLow += "BAUD7";
+                    order += "BAUD7";
                     break;
                 case "115200":
-                    orderLow += "BAUD8";
+                    order += "BAUD8";
                     break;
 
             }
 
-            return orderLow;
+            return order;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace fileManage
 
         #region 获得数据
 
-        public String getFileDate()
+        public String getFileData()
         {
             return this.fileData;
         }
