@@ -280,9 +280,7 @@ namespace APP1
         /// </summary>
         private void onClickViewListener(object sender, EventArgs e)
         {
-            Button button = (Button) sender;
-            String name = button.Name;
-            switch (name)
+            switch (((Button) sender).Name)
             {
                 case "setModuleMain":
                     setSend("AT+ROLE=M", false);
