@@ -337,8 +337,8 @@ namespace APP1
             // RTS must be high before the command is sent; setRts sleeps 200 ms if it had to raise
             // it.
             this.setRts();
-            // isSetModule marks a command that changes a setting, which makes the next "OK" restart the
-            // module.
+            // isSetModule marks a command that changes a setting, which makes the next "OK" restart
+            // the module.
             this.isSetModule = isSetModule;
             // The CRLF terminator is added here, so callers pass the bare command.
             bool isSent = this.moduleSendData(data + "\r\n", false);

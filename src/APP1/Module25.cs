@@ -279,13 +279,13 @@ namespace APP1
         }
 
         /// <summary>
-        /// The banner must be at the start of the new chunk or anywhere in the cache, so a banner
-        /// split across chunks after other text still matches.
+        /// The banner may stand anywhere in the cache, which already holds the new chunk, so a
+        /// banner split across chunks after other text still matches.
         /// </summary>
         protected override void receptionData(string data)
         {
             this.cache = this.cache + data;
-            if ((data.IndexOf("ENTERED LOCAL CONTROL MODE") == 0) || (this.cache.IndexOf("ENTERED LOCAL CONTROL MODE") != -1))
+            if (this.cache.IndexOf("ENTERED LOCAL CONTROL MODE") != -1)
             {
                 this.cache = "";
                 // Short pause before switching rates so the module finishes sending at the old
